@@ -334,7 +334,7 @@ namespace EdiExporter.FileHandler
                         tmp.ORDER_NUMBER = OrderNumber;
                         if (WeltarenPartNum.Contains("[") && WeltarenPartNum.IndexOf("[") > 0)
                         {
-                            tmp.WELTAREN_PART_NUMBER = WeltarenPartNum.Split('[')[0];
+                            tmp.WELTAREN_PART_NUMBER = WeltarenPartNum.Split('[')[0].Trim();
                         }
                         else
                         {

@@ -1,0 +1,7 @@
+namespace Common.Configurations
+{
+    public class EdiExporterSettings
+    {
+        public string ConnectionString { get; set; }
+    }
+}
