@@ -216,7 +216,47 @@ namespace EdiExporter.FileHandler
                     return Shipments;
                 }
                 Customer = Lines[9].Split(new string[] { "NAME" }, StringSplitOptions.None)[1].Replace(":", "").Trim();
-                return null;
+                for (int i = 0; i < Lines.Length; i++)
+                {
+                    string line = Lines[i];
+                    if (line.ToUpper().Contains("PURCHASE ORDER NUMBER:"))
+                    {
+                        OrderNum = line.Split(':')[1].Trim();
+                    }
+
+                    if (line.ToUpper().Contains("BUYER'S PART NUMBER"))
+                    {
+                        var part = line.Split(' '); CustPart = part[part.Length - 2].Trim() + " " + part[part.Length - 1].Trim();
+                        WeltarenPart = GetWeltarenPartNumber(CustPart);
+                    }
+
+                    if (line.ToUpper().Contains("QUANTITY ORDERED:"))
+                    {
+                        Quantity = line.Split(':')[1].Trim();
+                    }
+
+                    if (line.ToUpper().Contains("REQUESTED SHIP DATE:"))
+                    {
+                        Date = line.Split(':')[1].Trim();
+                        if (!new[] { Customer, OrderNum, WeltarenPart, CustPart, Quantity, Date }.Any(string.IsNullOrEmpty))
+                        {
+                            TRC_SHIPMENT_TRACKING NewShipment = new TRC_SHIPMENT_TRACKING();
+                            NewShipment.CUSTOMER = Customer;
+                            NewShipment.ORDER_NUMBER = OrderNum;
+                            NewShipment.WELTAREN_PART_NUMBER = WeltarenPart;
+                            NewShipment.CUST_PART_NUMBER = CustPart;
+                            NewShipment.SHIP_QUANTITY = short.Parse(Quantity);
+                            NewShipment.SCHED_SHIP_DTM = DateTime.Parse(Date);
+
+                            Shipments.Add(NewShipment);
+                        }
+                        WeltarenPart = string.Empty;
+                        CustPart = string.Empty;
+                        Quantity = string.Empty;
+                        Date = string.Empty;
+                    }
+                }
+                return Shipments;
             }
         }
         #endregion

@@ -46,6 +46,19 @@ namespace EdiExporter.Tests
         }
 
         [Fact]
+        public void Parse850LooksUpEachOrderLinesPartAndSkipsUnknownPartsAndDummyOrders()
+        {
+            TestDatabase.Execute("DELETE FROM MST_JDE_PART WHERE CUST_PART_NUMBER IN ('AB 1001', 'CD 2002', 'ZZ 9999');" +
+                "INSERT INTO MST_JDE_PART VALUES ('AB 1001', 'W-1001'), ('CD 2002', 'W-2002')");
+            Assert.Equal(new[]
+            {
+                "ACME MOTORS PLANT 2|PO-88001|W-1001|AB 1001|2026-12-15 00:00|150",
+                "ACME MOTORS PLANT 2|PO-88001|W-2002|CD 2002|2026-12-18 00:00|75",
+            }, Describe(new LornerenEdiParser().ParseEdi(DataFile("ACME_850_20261210.txt"))));
+            Assert.Empty(new LornerenEdiParser().ParseEdi(DataFile("DUMMY_850_20261210.txt")));
+        }
+
+        [Fact]
         public void ParseEdiGivesNothingForAnUnknownTransactionSet()
         {
             Assert.Empty(new LornerenEdiParser().ParseEdi(DataFile("PRIVIBEX_20261214.xlsx")));
