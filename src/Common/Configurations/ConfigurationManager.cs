@@ -15,5 +15,13 @@ namespace Common.Configurations
                 return (EdiExporterSettings)new XmlSerializer(typeof(EdiExporterSettings)).Deserialize(Reader);
             }
         }
+
+        public static void SaveEdiExporterSettings(EdiExporterSettings Settings)
+        {
+            using (var Writer = new StreamWriter(SettingsPath))
+            {
+                new XmlSerializer(typeof(EdiExporterSettings)).Serialize(Writer, Settings);
+            }
+        }
     }
 }

@@ -1,18 +1,10 @@
-using Common.Configurations;
 using Npgsql;
-using System;
 
 namespace Database.Repositories
 {
-    public class MstJdePartRepository : IDisposable
+    public class MstJdePartRepository : Repository
     {
-        private NpgsqlConnection Connection;
-
-        public MstJdePartRepository()
-        {
-            Connection = new NpgsqlConnection(ConfigurationManager.GetEdiExporterSettings().ConnectionString);
-            Connection.Open();
-        }
+        public MstJdePartRepository() { }
 
         public string FindWELTARENPartNumber(string CustomerPartNumber)
         {
@@ -21,12 +13,6 @@ namespace Database.Repositories
                 Command.Parameters.AddWithValue("CustPart", CustomerPartNumber);
                 return Command.ExecuteScalar() as string;
             }
-        }
-
-        public void Dispose()
-        {
-            Connection?.Dispose();
-            Connection = null;
         }
     }
 }
