@@ -4,7 +4,6 @@ using ExcelDataReader;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 
 namespace Spire.Xls
 {
@@ -51,7 +50,7 @@ namespace Spire.Xls
 
         public CellRange[] Cells { get; }
         public string Value { get => Convert.ToString(CellValue); }
-        public bool IsBlank { get => Cells != null ? Cells.All(C => C.IsBlank) : string.IsNullOrEmpty(Value); }
+        public bool IsBlank { get => string.IsNullOrEmpty(Value); }
 
         public CellRange(object CellValue, CellRange[] Cells)
         {
