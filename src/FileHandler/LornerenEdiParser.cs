@@ -301,6 +301,8 @@ namespace EdiExporter.FileHandler
                         {
                             var NewShipments = this.Build830Shipments(Customer, OrderNum, CustPart, WeltarenPart, Dates, Quantities);
                             Shipments.AddRange(NewShipments);
+                            Dates = null;
+                            Quantities = null;
                         }
                         var items = line.Split(new string[] { "B/P" }, StringSplitOptions.RemoveEmptyEntries);
                         if (!string.IsNullOrWhiteSpace(items[0].Replace("Item:", "").Trim()) && !string.IsNullOrEmpty(items[0].Replace("Item:", "").Trim()))
@@ -359,13 +361,15 @@ namespace EdiExporter.FileHandler
 
                     List<short> tmpQuantities = new List<short>();
 
-                    foreach (string Quantity in Quantities)
+                    for (int j = 0; j < Dates.Length; j++)
                     {
-                        if (!string.IsNullOrEmpty(Quantity) & !string.IsNullOrWhiteSpace(Quantity))
+                        string Quantity = j < Quantities.Length ? Quantities[j] : null;
+                        if (!string.IsNullOrEmpty(Dates[j]) & !string.IsNullOrWhiteSpace(Dates[j]))
                         {
-                            tmpQuantities.Add(short.Parse(Quantity));
+                            tmpQuantities.Add(string.IsNullOrWhiteSpace(Quantity) ? (short)0 : short.Parse(Quantity));
                         }
                     }
+                    tmpQuantities = tmpDates.Zip(tmpQuantities, (D, Q) => new { D, Q }).OrderBy(P => P.D).Select(P => P.Q).ToList();
                     tmpDates = tmpDates.OrderBy(S => S).ToList();
                     for (int i = 0; i < tmpDates.Count; i++)
                     {

@@ -31,7 +31,7 @@ namespace EdiExporter.Tests
         }
 
         [Fact]
-        public void Parse830ReadsEveryItemsDatesInOrderWithTrimmedPartNumbers()
+        public void Parse830ReadsEveryItemsDatesInOrderWithTheirQuantitiesAndTrimmedPartNumbers()
         {
             Assert.Equal(new[]
             {
@@ -43,6 +43,14 @@ namespace EdiExporter.Tests
                 "ACME MOTORS|REL-2026-50|W-2002|CD 2002|2026-12-22 00:00|15",
                 "ACME MOTORS|REL-2026-50|W-2002|CD 2002|2026-12-29 00:00|25",
             }, Describe(new LornerenEdiParser().ParseEdi(DataFile("ACME_830_20261214.txt"))));
+            Assert.Equal(new[]
+            {
+                "ACME MOTORS|REL-2026-51|W-1001|AB 1001|2026-12-21 00:00|100",
+                "ACME MOTORS|REL-2026-51|W-1001|AB 1001|2026-12-28 00:00|200",
+                "ACME MOTORS|REL-2026-51|W-1001|AB 1001|2027-01-04 00:00|300",
+                "ACME MOTORS|REL-2026-51|W-2002|CD 2002|2026-12-22 00:00|15",
+                "ACME MOTORS|REL-2026-51|W-2002|CD 2002|2026-12-29 00:00|25",
+            }, Describe(new LornerenEdiParser().ParseEdi(DataFile("ACME_830_20261215.txt"))));
         }
 
         [Fact]
