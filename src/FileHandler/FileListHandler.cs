@@ -60,7 +60,6 @@ namespace EdiExporter.FileHandler
                     string path = FileList[i];
                     if (WaitForFile(path))
                     {
-                        string fileName = Path.GetFileNameWithoutExtension(path);
                         ProcessFile(this, new ProcessFileEventArgs(path));
                         FileList.RemoveAt(i);
 

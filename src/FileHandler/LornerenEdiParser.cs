@@ -116,7 +116,7 @@ namespace EdiExporter.FileHandler
                                 Date = string.Empty;
                                 Time = string.Empty;
                                 Quantity = string.Empty;
-                                OrderNum = string.Empty; ;
+                                OrderNum = string.Empty;
                                 break;
 
                             }

@@ -23,8 +23,8 @@ namespace EdiExporter.FileHandler
                 if (Row.Cells[0].IsBlank) break;
 
                 TRC_SHIPMENT_TRACKING NewShipment = new TRC_SHIPMENT_TRACKING();
-                NewShipment.ORDER_NUMBER = Row.Cells[0].Value.Trim(); ;
-                NewShipment.CUST_PART_NUMBER = Row.Cells[4].Value.Trim(); ;
+                NewShipment.ORDER_NUMBER = Row.Cells[0].Value.Trim();
+                NewShipment.CUST_PART_NUMBER = Row.Cells[4].Value.Trim();
                 NewShipment.CUSTOMER = "PRIVIBEX";
                 NewShipment.SCHED_SHIP_DTM = DateTime.Parse(Row.Cells[6].Value);
                 NewShipment.SHIP_QUANTITY = short.Parse(Row.Cells[8].Value);
