@@ -77,10 +77,10 @@ namespace EdiExporter.FileHandler
         }
         private static bool WaitForFile(string FilePath)
         {
-            int time = 0;
-            while (time < 10)
+            int Tries = 0;
+            while (Tries < 10)
             {
-                time++;
+                Tries++;
                 bool Next = false;
                 FileStream fs = null;
 

@@ -173,15 +173,15 @@ namespace EdiExporter.FileHandler
                     {
                         if (SecondTimes[i].Trim() != ":00:00")
                         {
-                            TRC_SHIPMENT_TRACKING tmp = new TRC_SHIPMENT_TRACKING();
-                            tmp.CUSTOMER = Customer;
-                            tmp.ORDER_NUMBER = OrderNumbers[i];
-                            tmp.WELTAREN_PART_NUMBER = WeltarenPartNum;
-                            tmp.CUST_PART_NUMBER = CustPartNum;
-                            tmp.SCHED_SHIP_DTM = tmpDates[i];
-                            tmp.SHIP_QUANTITY = tmpQuantities.Count > i ? tmpQuantities[i] : (short)0;
+                            TRC_SHIPMENT_TRACKING NewShipment = new TRC_SHIPMENT_TRACKING();
+                            NewShipment.CUSTOMER = Customer;
+                            NewShipment.ORDER_NUMBER = OrderNumbers[i];
+                            NewShipment.WELTAREN_PART_NUMBER = WeltarenPartNum;
+                            NewShipment.CUST_PART_NUMBER = CustPartNum;
+                            NewShipment.SCHED_SHIP_DTM = tmpDates[i];
+                            NewShipment.SHIP_QUANTITY = tmpQuantities.Count > i ? tmpQuantities[i] : (short)0;
 
-                            Shipments.Add(tmp);
+                            Shipments.Add(NewShipment);
                         }
                     }
                     OrderNumbers.Clear();
@@ -287,11 +287,11 @@ namespace EdiExporter.FileHandler
 
                     if (line.ToUpper().Contains("NAME"))
                     {
-                        foreach (var Rel in line.Split(new string[] { "NAME" }, StringSplitOptions.RemoveEmptyEntries))
+                        foreach (var PartyName in line.Split(new string[] { "NAME" }, StringSplitOptions.RemoveEmptyEntries))
                         {
-                            if (!Rel.ToUpper().Contains("NTN") && string.IsNullOrEmpty(Customer))
+                            if (!PartyName.ToUpper().Contains("NTN") && string.IsNullOrEmpty(Customer))
                             {
-                                Customer = Rel.Replace(':', ' ').Replace(',', ' ').Trim();
+                                Customer = PartyName.Replace(':', ' ').Replace(',', ' ').Trim();
                             }
                         }
                     }
@@ -373,22 +373,22 @@ namespace EdiExporter.FileHandler
                     tmpDates = tmpDates.OrderBy(S => S).ToList();
                     for (int i = 0; i < tmpDates.Count; i++)
                     {
-                        TRC_SHIPMENT_TRACKING tmp = new TRC_SHIPMENT_TRACKING();
-                        tmp.CUSTOMER = Customer;
-                        tmp.ORDER_NUMBER = OrderNumber;
+                        TRC_SHIPMENT_TRACKING NewShipment = new TRC_SHIPMENT_TRACKING();
+                        NewShipment.CUSTOMER = Customer;
+                        NewShipment.ORDER_NUMBER = OrderNumber;
                         if (WeltarenPartNum.Contains("[") && WeltarenPartNum.IndexOf("[") > 0)
                         {
-                            tmp.WELTAREN_PART_NUMBER = WeltarenPartNum.Split('[')[0].Trim();
+                            NewShipment.WELTAREN_PART_NUMBER = WeltarenPartNum.Split('[')[0].Trim();
                         }
                         else
                         {
-                            tmp.WELTAREN_PART_NUMBER = WeltarenPartNum;
+                            NewShipment.WELTAREN_PART_NUMBER = WeltarenPartNum;
                         }
-                        tmp.CUST_PART_NUMBER = CustPartNum;
-                        tmp.SCHED_SHIP_DTM = tmpDates[i];
-                        tmp.SHIP_QUANTITY = tmpQuantities.Count > i ? tmpQuantities[i] : (short)0;
+                        NewShipment.CUST_PART_NUMBER = CustPartNum;
+                        NewShipment.SCHED_SHIP_DTM = tmpDates[i];
+                        NewShipment.SHIP_QUANTITY = tmpQuantities.Count > i ? tmpQuantities[i] : (short)0;
 
-                        Shipments.Add(tmp);
+                        Shipments.Add(NewShipment);
                     }
                     Dates = null;
                     Quantities = null;
