@@ -390,8 +390,6 @@ namespace EdiExporter.FileHandler
 
                         Shipments.Add(NewShipment);
                     }
-                    Dates = null;
-                    Quantities = null;
                 }
             }
             catch (Exception ex)
